@@ -1,0 +1,5 @@
+public enum NPCMode
+{
+    Attackers,
+    Defenders
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// A new unit starts Idle.
+/// </summary>
+public enum NPCStates
+{
+    Idle,
+    Search,
+    Chase,
+    Attack,
+    Dead
+}

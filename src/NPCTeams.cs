@@ -1,0 +1,5 @@
+public enum NPCTeams
+{
+    TeamA,
+    TeamB
+}

@@ -1,0 +1,5 @@
+public enum NPCWeapons
+{
+    MELEE,
+    PROJECTILE
+}
