@@ -90,7 +90,7 @@ public static class BattleScene
         meta.TempCharacter.Prefab = Warrior;
         meta.TempCharacter.MetaID = WarriorID;
 
-        // Team B's defenders stand on the front column of their grid; each takes two hits.
+        // Team B's defenders stand on the front column of their grid; their blows are half as strong.
         for (int row = 0; row < Rows; row++)
         {
             GameObject defender = Object.Instantiate(Warrior, manager.TeamB.position + new Vector3(row * 3f, 0f, 0f), Quaternion.LookRotation(-Vector3.forward));

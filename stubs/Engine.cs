@@ -112,7 +112,7 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform { get; }
 
-        public GameObject(string name = "New Game Object")
+        public GameObject(string name)
         {
             this.name = name;
             transform = (Transform)Attach(new Transform());
@@ -182,7 +182,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();

@@ -55,8 +55,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
         public Transform transform => collider.transform;
     }
 
@@ -128,7 +126,7 @@ namespace UnityEngine
                 if (enter <= exit && enter < nearest)
                 {
                     nearest = enter;
-                    hitInfo = new RaycastHit { collider = collider, distance = enter, point = ray.origin + ray.direction * enter };
+                    hitInfo = new RaycastHit { collider = collider };
                 }
             }
             return hitInfo.collider != null;

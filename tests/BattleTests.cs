@@ -13,7 +13,7 @@ public class BattleTests : SceneTest
         Open();
         Manager.TeamB_NPC[2].AI.RemoveNPC();
         Place(Warrior, WarriorID, 0f, 9f);
-        Place(Warrior, WarriorID, 6f, 9f);
+        Place(Warrior, WarriorID, 6f, 0f);
         NPCBehaviour[] units = Manager.TeamA_NPC.Concat(Manager.TeamB_NPC).Select(unit => unit.AI).ToArray();
         Vector3[] starts = units.Select(unit => unit.transform.position).ToArray();
         Manager.AwakeNPCs();
@@ -24,11 +24,25 @@ public class BattleTests : SceneTest
             Assert.NotEqual(unit.Team, unit.TargetAI_B.Team);
             Assert.Contains(unit.TargetAI_B.NPCAttackers, attacker => attacker.AI == unit);
         });
-        // Team B searched after Team A had chosen: each strikes back at one of its attackers.
+        // Team B searches after Team A has chosen: each strikes back at one of its attackers, the nearest enemy or not.
         Assert.All(units.Skip(2), unit => Assert.Contains(unit.NPCAttackers, attacker => attacker.AI == unit.TargetAI_B));
 
         Assert.True(RunUntil(() => units.Any(unit => unit.Health < 100f), 10f));
         Assert.All(units, unit => Assert.NotEqual(starts[System.Array.IndexOf(units, unit)], unit.transform.position));
+    }
+
+    [Fact]
+    public void SearchPassesOverTargetsWithAsManyAttackersAsTheSearchersTeamHas()
+    {
+        Open();
+        NPCBehaviour searcher = Place(Warrior, WarriorID, 0f, 9f);
+        Place(Warrior, WarriorID, 3f, 0f);
+        NPCBehaviour nearest = Manager.TeamB_NPC[0].AI;
+        Assert.Same(nearest.transform, Manager.FindNearestNPC(NPCTeams.TeamA, searcher.transform, searcher, false));
+
+        nearest.AssignAttacker(searcher.transform, searcher);
+        nearest.AssignAttacker(searcher.transform, searcher);
+        Assert.Same(Manager.TeamB_NPC[1].AITransform, Manager.FindNearestNPC(NPCTeams.TeamA, searcher.transform, searcher, false));
     }
 
     [Fact]
