@@ -14,7 +14,7 @@ public class Seeker : MonoBehaviour
 
     public void ReleaseClaimedPath() => path = null;
 
-    public void CancelCurrentPathRequest(bool pool = true) => pendingRequest = null;
+    public void CancelCurrentPathRequest(bool pool) => pendingRequest = null;
 }
 
 public class AIPath : MonoBehaviour

@@ -45,7 +45,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> values = new Dictionary<string, int>();
 
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out int value) ? value : defaultValue;
+        public static int GetInt(string key) => values.TryGetValue(key, out int value) ? value : 0;
         public static void SetInt(string key, int value) => values[key] = value;
     }
 }

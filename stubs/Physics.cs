@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics, camera and input: rigidbodies moved each frame, colliders as axis-aligned boxes,
+// Stand-in for Unity's physics, camera and input: rigidbodies moved each frame under gravity, colliders as axis-aligned boxes,
 // trigger messages on first overlap, overlap and ray queries, the camera's screen rays and the mouse.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public bool useGravity = true;
 
         /// <summary>A force applied over one physics step to a body of unit mass.</summary>
         public void AddForce(Vector3 force) => velocity += force * Time.deltaTime;
@@ -72,7 +71,7 @@ namespace UnityEngine
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             foreach (Rigidbody body in Engine.Live().Select(o => o.GetComponent<Rigidbody>()).Where(b => b != null))
             {
-                if (body.useGravity) body.velocity += gravity * Time.deltaTime;
+                body.velocity += gravity * Time.deltaTime;
                 body.transform.position += body.velocity * Time.deltaTime;
 
                 foreach (Collider own in colliders.Where(c => c.gameObject == body.gameObject))
