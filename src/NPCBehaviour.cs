@@ -389,13 +389,15 @@ public class NPCBehaviour : MonoBehaviour
         }
         else
         {
-            // The result reflects only the last entry in the list; an empty list leaves the
-            // previous TargetState.
+            // The target stays valid while nobody attacks this unit, or when it is one of its
+            // attackers.
+            TargetState = this.NPCAttackers.Count == 0;
             for (int i = 0; i < this.NPCAttackers.Count; i++)
             {
                 if (this.NPCAttackers[i].AI.Equals(TargetAI_B))
                 {
                     TargetState = true;
+                    break;
                 }
                 else
                 {

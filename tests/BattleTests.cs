@@ -32,6 +32,22 @@ public class BattleTests : SceneTest
     }
 
     [Fact]
+    public void StrikersKeepTheirTargetAfterEachBlow()
+    {
+        Open();
+        Manager.TeamB_NPC.Skip(1).ToList().ForEach(defender => defender.AI.RemoveNPC());
+        NPCBehaviour[] units = { Place(Warrior, WarriorID, 0f, 9f), Place(Warrior, WarriorID, 6f, 9f), Manager.TeamB_NPC[0].AI };
+        foreach (NPCBehaviour unit in units) unit.Damage = 1f;
+        Manager.AwakeNPCs();
+
+        // Both Team A units attack the defender, which strikes back at the first of them; the second has no attacker.
+        Assert.True(RunUntil(() => units.All(unit => unit.GetComponent<NPCStateManager>().State == NPCStates.Attack), 10f));
+        Assert.Equal(units[0], units[2].TargetAI_B);
+        Assert.False(RunUntil(() => units.Any(unit => unit.GetComponent<NPCStateManager>().State != NPCStates.Attack), 10f));
+        Assert.True(units[0].Health < 100f && units[2].Health < 99f);
+    }
+
+    [Fact]
     public void SearchPassesOverTargetsWithAsManyAttackersAsTheSearchersTeamHas()
     {
         Open();
