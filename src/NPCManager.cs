@@ -108,11 +108,12 @@ public class NPCManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// LastState is never reset, so once either team has emptied, this returns true for both teams
-    /// from then on.
+    /// True when the given team has no units left in its list.
     /// </summary>
     public bool IsLastCharacter(NPCTeams team)
     {
+        LastState = false;
+
         switch (team)
         {
             case NPCTeams.TeamA:
