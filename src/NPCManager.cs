@@ -177,15 +177,13 @@ public class NPCManager : MonoBehaviour
         UpdateUIElements();
     }
 
-    public Transform AssignCastleTarget(NPCTeams Team, NPCBehaviour Attacker_NP)
+    public Transform AssignCastleTarget(NPCTeams Team, NPCBehaviour Attacker_NPC)
     {
         if (IsTeamAttacker(Team))
         {
             if (GameObject.FindGameObjectWithTag("Castle"))
             {
-                Transform BattleCastleTarget = GameObject.FindGameObjectWithTag("Castle").GetComponent<Transform>();
-
-                return BattleCastleTarget;
+                return GameObject.FindGameObjectWithTag("Castle").GetComponent<Transform>();
             }
 
             return null;
