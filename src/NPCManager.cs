@@ -454,7 +454,7 @@ public class NPCManager : MonoBehaviour
 
             while (ColDone < (Columns * CellOffset))
             {
-                GameObject NewGridCell = Instantiate(Cell, Vector3.zero, ParentObj.transform.rotation);
+                GameObject NewGridCell = Instantiate(Cell, Vector3.zero, ParentObj.rotation);
 
                 NewGridCell.tag = ParentObj.tag;
 
