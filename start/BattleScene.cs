@@ -93,7 +93,7 @@ public static class BattleScene
         // Team B's defenders stand on the front column of their grid; their blows are half as strong.
         for (int row = 0; row < Rows; row++)
         {
-            GameObject defender = Object.Instantiate(Warrior, manager.TeamB.position + new Vector3(row * 3f, 0f, 0f), Quaternion.LookRotation(-Vector3.forward));
+            GameObject defender = Object.Instantiate(Warrior, manager.TeamB.position + new Vector3(row * manager.CellOffset, 0f, 0f), Quaternion.LookRotation(-Vector3.forward));
             defender.name = WarriorID.ToString();
             defender.GetComponent<NPCBehaviour>().Team = NPCTeams.TeamB;
             defender.GetComponent<NPCBehaviour>().Damage = 50f;

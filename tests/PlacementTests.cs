@@ -24,7 +24,7 @@ public class PlacementTests : SceneTest
         Assert.All(cells, cell =>
         {
             Assert.Equal(team.tag, cell.tag);
-            int rowPlusColumn = (int)((cell.localPosition.x + cell.localPosition.z) / 3f);
+            int rowPlusColumn = (int)((cell.localPosition.x + cell.localPosition.z) / Manager.CellOffset);
             Assert.Same(rowPlusColumn % 2 == 1 ? m1 : m2, cell.GetComponent<MeshRenderer>().material);
         });
     }
